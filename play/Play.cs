@@ -22,6 +22,7 @@ public static class Play
     {
         Player.Scenes["EnterScene"] = BuildEnterScene;
         Player.Scenes["GameScene"] = BuildGameScene;
+        Player.Quit = false;
         SceneManager.LoadScene("EnterScene");
     }
 

@@ -253,7 +253,6 @@ namespace StandIn
         internal static readonly HashSet<KeyCode> Keys = new HashSet<KeyCode>();
         internal static int frame;
         static readonly List<(MonoBehaviour target, string method, int due)> invokes = new List<(MonoBehaviour, string, int)>();
-        static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
 
         internal static void Later(MonoBehaviour target, string method, float seconds) =>
             invokes.Add((target, method, frame + (int)Math.Round(seconds * FramesPerSecond)));
@@ -263,15 +262,12 @@ namespace StandIn
             Objects.Clear();
             invokes.Clear();
             DG.Tweening.ShortcutExtensions.running.Clear();
-            Quit = false;
         }
 
         public static GameObject Find(string name) => Objects.FirstOrDefault(o => o.name == name);
 
         public static void Frame()
         {
-            Keys.UnionWith(pressed);
-            pressed.Clear();
             var live = Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
             foreach (var behaviour in live.Where(b => !b.started))
             {
@@ -292,7 +288,7 @@ namespace StandIn
         static void Call(object target, string method) =>
             target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(target, null);
 
-        public static void Press(KeyCode key) => pressed.Add(key);
+        public static void Press(KeyCode key) => Keys.Add(key);
 
         static bool TakesPointer(GameObject o) => o.activeInHierarchy && o.GetComponent<CanvasGroup>()?.blocksRaycasts != false;
 
