@@ -108,9 +108,9 @@ public class StoryObject : MonoBehaviour, IPointerClickHandler, IPointerDownHand
 
     public void OnDrop(PointerEventData eventData)
     {
-        if(IfDrop()){   //有东西扔我身上
-            // pointerDrag must carry a StoryObject; only inventory items pass IfDrag and can be
-            // dragged here.
+        if(IfDrop() && eventData.pointerDrag.GetComponent<StoryObject>().IfDrag()){   //有东西扔我身上
+            // pointerDrag must carry a StoryObject; only a drop of an inventory item (IfDrag) runs
+            // a story event.
             var objectDrop = eventData.pointerDrag;
             var obj = objectDrop.GetComponent<StoryObject>();
             Debug.Log("物品"+obj.MyID+"落在了物品"+MyID+"上面");

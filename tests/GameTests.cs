@@ -89,7 +89,10 @@ public class GameTests
     public void UsingAnItemRunsItsEventAndAFailedDropSendsItBackToItsSlot()
     {
         NewGame();
-        Do("click Object4", "click Object5", "wait 1", "drag Object5 Object16");
+        Do("click Object4", "drag Object5 Object6");
+        Assert.False(Shown("Object7"));
+        Assert.True(Shown("Object6"));
+        Do("click Object5", "wait 1", "drag Object5 Object16");
         Assert.NotEqual(Position("Grid0"), Position("Object5"));
         Do("wait 1");
         Assert.Equal(Position("Grid0"), Position("Object5"));
