@@ -121,10 +121,10 @@ public class MainGame : MonoBehaviour
 
             image.color = new Color32(0, 0, 0, 255);
             image.GetComponent<RectTransform>().sizeDelta = new Vector2(GridSize,GridSize);
-            image.GetComponent<RectTransform>().transform.localScale = new Vector3(1,1,1);
+            image.GetComponent<RectTransform>().localScale = new Vector3(1,1,1);
             // Slots must not block raycasts, or they would swallow drops meant for items dragged
             // over them.
-            group.GetComponent<CanvasGroup>().blocksRaycasts = false;
+            group.blocksRaycasts = false;
         }
         // Hearts restart at 10 on every Initialize; perfect ending needs 9 given hearts, so a loss
         // of more than one heart elsewhere makes it unreachable.
