@@ -459,10 +459,9 @@ public class MainGame : MonoBehaviour
             GridTake[index] = true;
             o.transform.DOMove(Grid[index].transform.position, 1);
 
-            var image = o.GetComponent<Image>();
             // Scales the item so its width matches GridSize.
-            var scalah = (GridSize*1.0f)/image.GetComponent<RectTransform>().rect.width;
-            o.transform.DOScale(new Vector3(scalah,scalah,scalah),1);
+            var scale = (GridSize*1.0f)/o.GetComponent<RectTransform>().rect.width;
+            o.transform.DOScale(new Vector3(scale,scale,scale),1);
 
             // Moved last among siblings so it draws above other canvas children.
             MoveObjectToEnd(o);
