@@ -372,8 +372,7 @@ public class MainGame : MonoBehaviour
             foreach(var born_id in event_ls){
                 Born(born_id);
             }
-            var op = StoryBEnd[new KeyValuePair<int, int>(Aid, Bid)];
-            if(op==0){  //消失
+            if(StoryBEnd[crt_pair]==0){  //消失
                 Kill(Bid);
             }
             // The dragged item is always consumed by a successful event, whatever StoryBEnd says.
