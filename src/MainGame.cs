@@ -298,23 +298,23 @@ public class MainGame : MonoBehaviour
         // -2. An unmatched id shows the end screen with unchanged text.
         if(id == -1){
             Debug.Log("完美结局");
-            EndWord.GetComponent<Text>().text = "[" + 1 + "/5]挽留";
+            EndWord.GetComponent<Text>().text = "[1/5]挽留";
         }
         else if(id == -2){
             Debug.Log("死亡结局");
-            EndWord.GetComponent<Text>().text = "[" + 2 + "/5]死亡";
+            EndWord.GetComponent<Text>().text = "[2/5]死亡";
         }
         else if(id == tarID_1){
             Debug.Log("爱情结局");
-            EndWord.GetComponent<Text>().text = "[" + 3 + "/5]爱";
+            EndWord.GetComponent<Text>().text = "[3/5]爱";
         }
         else if(id == tarID_2){
             Debug.Log("生活结局");
-            EndWord.GetComponent<Text>().text = "[" + 4 + "/5]远行";
+            EndWord.GetComponent<Text>().text = "[4/5]远行";
         }
         else if(id == tarID_3){
             Debug.Log("事业结局");
-            EndWord.GetComponent<Text>().text = "[" + 5 + "/5]使命";
+            EndWord.GetComponent<Text>().text = "[5/5]使命";
         }
     }
 
