@@ -63,10 +63,8 @@ public class StoryObject : MonoBehaviour, IPointerClickHandler, IPointerDownHand
     public void OnPointerDown(PointerEventData eventData)
     {
         Debug.Log("物品是"+gameObject.name);
-        Vector2 localMousePos = eventData.position;
-
         Vector2 localPos;
-        bool isRect = RectTransformUtility.ScreenPointToLocalPointInRectangle(MyGame.MainCanvas(), localMousePos, MyGame.MainCamera(), out localPos);
+        bool isRect = RectTransformUtility.ScreenPointToLocalPointInRectangle(MyGame.MainCanvas(), eventData.position, MyGame.MainCamera(), out localPos);
         if(isRect)
         {
             // Keeps the grab point under the pointer so the item does not jump to centre on drag.
@@ -85,9 +83,8 @@ public class StoryObject : MonoBehaviour, IPointerClickHandler, IPointerDownHand
             // Turned off while dragging so the drop lands on the item below, not on the dragged
             // one.
             GetComponent<CanvasGroup>().blocksRaycasts = false;
-            Vector2 localMousePos = eventData.position;
             Vector2 localPos;
-            bool isRect = RectTransformUtility.ScreenPointToLocalPointInRectangle(MyGame.MainCanvas(), localMousePos, MyGame.MainCamera(), out localPos);
+            bool isRect = RectTransformUtility.ScreenPointToLocalPointInRectangle(MyGame.MainCanvas(), eventData.position, MyGame.MainCamera(), out localPos);
             if(isRect)
             {
                 GetComponent<RectTransform>().anchoredPosition = offset + localPos;
@@ -111,8 +108,7 @@ public class StoryObject : MonoBehaviour, IPointerClickHandler, IPointerDownHand
         if(IfDrop() && eventData.pointerDrag.GetComponent<StoryObject>().IfDrag()){   //有东西扔我身上
             // pointerDrag must carry a StoryObject; only a drop of an inventory item (IfDrag) runs
             // a story event.
-            var objectDrop = eventData.pointerDrag;
-            var obj = objectDrop.GetComponent<StoryObject>();
+            var obj = eventData.pointerDrag.GetComponent<StoryObject>();
             Debug.Log("物品"+obj.MyID+"落在了物品"+MyID+"上面");
             MyGame.StoryHandler(obj.MyID, MyID);
         }
