@@ -105,10 +105,10 @@ public class StoryObject : MonoBehaviour, IPointerClickHandler, IPointerDownHand
 
     public void OnDrop(PointerEventData eventData)
     {
-        if(IfDrop() && eventData.pointerDrag.GetComponent<StoryObject>().IfDrag()){   //有东西扔我身上
+        var obj = eventData.pointerDrag.GetComponent<StoryObject>();
+        if(IfDrop() && obj.IfDrag()){   //有东西扔我身上
             // pointerDrag must carry a StoryObject; only a drop of an inventory item (IfDrag) runs
             // a story event.
-            var obj = eventData.pointerDrag.GetComponent<StoryObject>();
             Debug.Log("物品"+obj.MyID+"落在了物品"+MyID+"上面");
             MyGame.StoryHandler(obj.MyID, MyID);
         }
